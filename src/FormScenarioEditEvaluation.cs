@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 
-using WinFormWidgets;
 using System.Resources;
 using System.Threading;
 

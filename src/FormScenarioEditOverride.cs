@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Reflection;
 using System.Windows.Forms;
 
-using WinFormWidgets;
 using System.Resources;
 using System.Threading;
 using Belnelia.SupplyChain.PIMS.PimsSET.Ex;

@@ -6,8 +6,6 @@ using System.Reflection;
 using System.Resources;
 using System.Diagnostics;
 using System.Data;
-using WinFormWidgets;
-using BelneLia.Common;
 
 namespace Belnelia.SupplyChain.PIMS.PimsSET
 {

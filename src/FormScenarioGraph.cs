@@ -1568,7 +1568,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 		private string GetFileName()
 		{
 			SaveFileDialog SFD = new SaveFileDialog();
-			SFD.Filter = rm.GetString("SET files") + " (*.set)|*.set|" + rm.GetString("All files") + " (*.*)|*.*";
+			SFD.Filter = rm.GetString("SETfiles") + " (*.set)|*.set|" + rm.GetString("Allfiles") + " (*.*)|*.*";
 			SFD.FilterIndex = 1;
 			if (CurrentDir != string.Empty)
 			{
@@ -1614,7 +1614,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 		private string OpenFile()
 		{
 			OpenFileDialog OFD = new OpenFileDialog();
-			OFD.Filter = rm.GetString("SET files") + " (*.set)|*.set|" + rm.GetString("All files") + " (*.*)|*.*";
+			OFD.Filter = rm.GetString("SETfiles") + " (*.set)|*.set|" + rm.GetString("Allfiles") + " (*.*)|*.*";
 			OFD.FilterIndex = 1;
 			if (CurrentDir != string.Empty)
 			{

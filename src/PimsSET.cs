@@ -111,6 +111,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 
 	#endregion [Enum]
 
+	#region [Enum] StatusPanels
+	/// <summary>
+	/// Indexes of the main window's status bar panels, in the order InitializeComponent adds them.
+	/// </summary>
+	public enum StatusPanels
+	{
+		Message,
+		CasesTotal,
+		CasesCurrent
+	}
+	#endregion [Enum]
+
 	#region [Enum] BoundPosition
 	public enum BoundPosition
 	{

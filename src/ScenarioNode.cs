@@ -373,7 +373,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			PosY = (PosY-SETSettings.Singleton.GraphTranslateY)/SETSettings.Singleton.GraphScale;
 			// The toggle box is a square whose side is a fixed fraction of the generate-line
 			// height, sitting in the bottom-right corner inside the buffer.
-			float Dimn = Utilities.ScaleGenerateBox
+			float Dimn = (float)Utilities.ScaleGenerateBox
 				*HeightGenerate;
 			if (PosX >= X + Width - WidthBuffer - Dimn &&
 				PosX <= X + Width - WidthBuffer &&
@@ -518,7 +518,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 
 		protected void DrawGenerate(Graphics g)
 		{
-			float Dimn = Utilities.ScaleGenerateBox
+			float Dimn = (float)Utilities.ScaleGenerateBox
 				*HeightGenerate;
 			g.DrawString(Utilities.GenerateText + " " 
 				+ GetNumberOfCases().ToString(),	

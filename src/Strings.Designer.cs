@@ -132,7 +132,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Case Node Contents.
+        ///   Looks up a localized string similar to Case {0}: {1}.
         /// </summary>
         internal static string CaseNodeContents {
             get {
@@ -736,7 +736,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SET files|*.set|SETop files|*.setop|SETso files|*.setso|Query/Select files|*.setq|All files|*.*.
+        ///   Looks up a localized string similar to SET files.
         /// </summary>
         internal static string SETfiles {
             get {
