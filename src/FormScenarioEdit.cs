@@ -1762,9 +1762,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             {
                 cols.Add(dc.HeaderText);
             }
-            // The dialog starts from the parent node's saved sort, but the result is stored in the
-            // working copy and reaches the parent only when changes are applied.
-            FormSort form = new FormSort(cols, m_ParentNode.SortOrder, m_ParentNode.SortAscend,
+            // The dialog edits a copy of the working copy's sort, which reaches the parent only when
+            // changes are applied.
+            FormSort form = new FormSort(cols, new ArrayList(m_tempNode.SortOrder), m_tempNode.SortAscend,
                 this.Text + " " + comboBoxTable.SelectedItem.ToString() + " " + Strings.Sort);
             form.ShowDialog();
             // now use the edited (by a user) sort order

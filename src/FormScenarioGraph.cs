@@ -1705,6 +1705,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			}
 			FileName = string.Empty;
 			Graph = new ScenarioGraph(ScenarioPanel);
+			Graph.CheckFormulaCall = this.CheckFormula;
 			ScenarioPanel.Invalidate();
 			Invalidate();
 		}
@@ -1774,6 +1775,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			}
 			FileName = string.Empty;
 			Graph = new ScenarioGraph(ScenarioPanel);
+			Graph.CheckFormulaCall = this.CheckFormula;
 			ScenarioPanel.Invalidate();
 			Invalidate();
 		}

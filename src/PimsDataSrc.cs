@@ -24,10 +24,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 
         public void SetModelType(PimsModelType modelType)
         {
-            // Plant tests bit value 2 and period tests bit value 4. For example, 6 sets both, 2
-            // sets only plant, and 1 sets neither.
-            IsMultiPlantModel = (((int)modelType & 3) >> 1) != 0;
-            IsMultiPeriodModel = (((int)modelType & 5) >> 1) != 0;
+            // Period tests bit value 2 and plant tests bit value 4. For example, 7 sets both, 3
+            // sets only period, 5 sets only plant, and 1 sets neither.
+            IsMultiPlantModel = (((int)modelType & 5) >> 1) != 0;
+            IsMultiPeriodModel = (((int)modelType & 3) >> 1) != 0;
         }
 
         virtual public void LoadData(int caseId, PimsModelType modelType)

@@ -264,7 +264,6 @@ namespace  Belnelia.SupplyChain.PIMS.PimsSET
 		
 		/// <summary>
 		/// The case counter is not saved, because case IDs are assigned again on each generation.
-		/// The current node ID element is created here as well.
 		/// </summary>
 		public void SaveXML
 			(XmlElement ParentElement, XmlDocument XmlDoc)
@@ -311,9 +310,11 @@ namespace  Belnelia.SupplyChain.PIMS.PimsSET
 			ParentElement.AppendChild(operationModeElement);
 			ParentElement.AppendChild(operationSubModeElement);
 			ParentElement.AppendChild(displayLinesElement);
+			ParentElement.AppendChild(currentNodeIDElement);
 			ParentElement.AppendChild(fileNameElement);
 			ParentElement.AppendChild(altTagAutoCreateElement);
 			ParentElement.AppendChild(altTageCharElement);
+			ParentElement.AppendChild(altTagPositionElement);
 			ParentElement.AppendChild(qualitiesDisplayElement);
 			ParentElement.AppendChild(replacementTagElement);
 			ParentElement.AppendChild(replacementPeriodElement);

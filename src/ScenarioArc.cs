@@ -327,9 +327,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             Double slope = deltaY / deltaX;
             Double theta = Math.Atan(-1 / slope);			
 			// Width is the band measured across the line. Its vertical thickness is
-			// Width*|sin(theta)|, where theta is the angle of the perpendicular. For a 45 degree
-			// line with Width 5, the vertical band is about 3.5.
-			Double height = Math.Abs(Width * Math.Sin(theta));
+			// Width/|sin(theta)|, where theta is the angle of the perpendicular. For a 45 degree
+			// line with Width 5, the vertical band is about 7.1.
+			Double height = Math.Abs(Width / Math.Sin(theta));
 			// The band is centred on the infinite line through both points, with no clipping to
 			// minX/maxX. A click beyond either end can still count when it lies on the line's
 			// extension.

@@ -255,7 +255,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                 NewArc.EndNode.GetArcsIn.Remove(NewArc);
                 throw new System.ArgumentException(rm.GetString("CannotAddArcToConnectTwoEvaluationNodes"));
             }
-            else if (NewArc.EndNode.DoesAncestorsHaveEvaluationNode(NewArc.StartNode))
+            else if (NewArc.EndNode is ScenarioNodeEvaluation && NewArc.EndNode.DoesAncestorsHaveEvaluationNode(NewArc.StartNode))
             {
                 NewArc.StartNode.GetArcsOut.Remove(NewArc);
                 NewArc.EndNode.GetArcsIn.Remove(NewArc);
@@ -439,10 +439,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             Y = (Y - SETSettings.Singleton.GraphTranslateY) / SETSettings.Singleton.GraphScale;
 
             ArrayList alOrdered = GetSortedObjectList();
-            // The search walks the list in ascending Z order and returns the first hit.
-            foreach (Object obj in alOrdered)
+            // The search walks the list from the highest Z down and returns the first hit.
+            for (int i = alOrdered.Count - 1; i >= 0; i--)
             {
-                ISelectableScenarioObject OwnObject = (ISelectableScenarioObject)obj;
+                ISelectableScenarioObject OwnObject = (ISelectableScenarioObject)alOrdered[i];
                 if (OwnObject.WithinBounds(X, Y))
                     return OwnObject;
             }
