@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using Belnelia.SupplyChain.PIMS.PimsSET;
+using Mono.Data.Sqlite;
+
+/// <summary>
+/// Test helper: answers the tool's events as the host does, from the sample data of
+/// stubs/Host, reaches private members, and answers the dialogs that open during a call.
+/// </summary>
+static class TestHost
+{
+    public static string Folder = AppDomain.CurrentDomain.BaseDirectory;
+    public static List<string[]> Sent = new List<string[]>();
+    static string connectionString;
+
+    public static void GetData(ref string table, int caseId, ref string xml)
+    {
+        XmlDocument model = new XmlDocument();
+        model.Load(Path.Combine(Folder, "model.xml"));
+        XmlNode node = model.SelectSingleNode("Model/Table[@Name='" + table + "']");
+        xml = node == null ? "" : node.OuterXml;
+    }
+
+    public static void GetCases(ref string xml)
+    {
+        xml = File.ReadAllText(Path.Combine(Folder, "cases.xml"));
+    }
+
+    public static void SendData(ref string command, ref string data)
+    {
+        Sent.Add(new string[] { command, data });
+    }
+
+    public static void CheckFormula(ref string formula, ref string status)
+    {
+        if (formula.Split('(').Length != formula.Split(')').Length) status = "unbalanced";
+    }
+
+    public static string ConnectionString
+    {
+        get
+        {
+            if (connectionString == null)
+            {
+                string file = Path.Combine(Path.GetTempPath(), "pimsset-tests-" + Guid.NewGuid() + ".db");
+                connectionString = "Data Source=" + file;
+                using (SqliteConnection connection = new SqliteConnection(connectionString))
+                {
+                    connection.Open();
+                    SqliteCommand create = connection.CreateCommand();
+                    create.CommandText = File.ReadAllText(Path.Combine(Folder, "results.sql"));
+                    create.ExecuteNonQuery();
+                }
+            }
+            return connectionString;
+        }
+    }
+
+    public static DataTable Query(string sql)
+    {
+        using (SqliteConnection connection = new SqliteConnection(ConnectionString))
+        {
+            connection.Open();
+            DataTable table = new DataTable();
+            table.Load(new SqliteCommand(sql, connection).ExecuteReader());
+            return table;
+        }
+    }
+
+    /// <summary>
+    /// A new tool window as the host makes it: fresh settings, events subscribed, connection
+    /// string and model type set, and connected as Launch connects it.
+    /// </summary>
+    public static FormScenarioGraph NewTool(string modelType = "")
+    {
+        typeof(SETSettings).GetField("singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Sent.Clear();
+        FormScenarioGraph tool = new FormScenarioGraph();
+        tool.GetData += GetData;
+        tool.GetCases += GetCases;
+        tool.SendData += SendData;
+        tool.CheckFormula += CheckFormula;
+        IScenario scenario = tool;
+        scenario.ConnectionString = ConnectionString;
+        scenario.ModelType = modelType;
+        Call(tool, "Init");
+        return tool;
+    }
+
+    public static ScenarioGraph Graph(FormScenarioGraph tool)
+    {
+        return (ScenarioGraph)Get(tool, "Graph");
+    }
+
+    static MemberInfo Member(Type type, string name)
+    {
+        for (; type != null; type = type.BaseType)
+        {
+            MemberInfo[] found = type.GetMember(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly);
+            if (found.Length > 0) return found[0];
+        }
+        throw new MissingMemberException(name);
+    }
+
+    public static object Get(object o, string name)
+    {
+        MemberInfo member = Member(o.GetType(), name);
+        return member is FieldInfo ? ((FieldInfo)member).GetValue(o) : ((PropertyInfo)member).GetValue(o, null);
+    }
+
+    public static void Set(object o, string name, object value)
+    {
+        MemberInfo member = Member(o.GetType(), name);
+        if (member is FieldInfo) ((FieldInfo)member).SetValue(o, value);
+        else ((PropertyInfo)member).SetValue(o, value, null);
+    }
+
+    public static object Call(object o, string name, params object[] args)
+    {
+        try
+        {
+            return ((MethodInfo)Member(o.GetType(), name)).Invoke(o, args);
+        }
+        catch (TargetInvocationException e)
+        {
+            throw e.InnerException;
+        }
+    }
+
+    /// <summary>
+    /// Runs the action; each form that opens meanwhile is handed to the next step, which acts on
+    /// it and returns true once done with it. Returns the number of steps taken.
+    /// </summary>
+    public static int WithDialogs(Action action, params Func<Form, bool>[] steps)
+    {
+        List<Form> before = new List<Form>();
+        foreach (Form f in Application.OpenForms) before.Add(f);
+        int done = 0;
+        Timer timer = new Timer();
+        timer.Interval = 100;
+        timer.Tick += delegate
+        {
+            for (int i = Application.OpenForms.Count - 1; i >= 0 && done < steps.Length; i--)
+            {
+                Form form = Application.OpenForms[i];
+                if (!before.Contains(form) && form.Visible)
+                {
+                    if (steps[done](form)) done++;
+                    break;
+                }
+            }
+        };
+        timer.Start();
+        try
+        {
+            action();
+        }
+        finally
+        {
+            timer.Stop();
+            timer.Dispose();
+        }
+        return done;
+    }
+
+    /// <summary>
+    /// Clicks the button of the form (or message box) whose caption is text.
+    /// </summary>
+    public static bool Click(Control parent, string text)
+    {
+        foreach (Control c in parent.Controls)
+        {
+            if (c is Button && c.Text.Replace("&", "") == text)
+            {
+                ((Button)c).PerformClick();
+                return true;
+            }
+            if (Click(c, text)) return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// The text of a message box (or any form), its own and its labels'.
+    /// </summary>
+    public static string Text(Control parent)
+    {
+        string text = parent.Text;
+        foreach (Control c in parent.Controls) text += "|" + Text(c);
+        return text;
+    }
+
+    public static ScenarioCaseNode BaseCase(ScenarioGraph graph, int number)
+    {
+        ScenarioCaseNode node = new ScenarioCaseNode(300, 0, 0, graph);
+        graph.AddScenarioCaseNode(node, number, "Base plan", GetData);
+        return node;
+    }
+
+    public static T Add<T>(ScenarioGraph graph, T node, ScenarioNode parent) where T : ScenarioNode
+    {
+        graph.AddScenarioNode(node);
+        if (parent != null) graph.AddScenarioArc(parent, node);
+        return node;
+    }
+
+    /// <summary>
+    /// Opens the node's editor, chooses the table, changes the shown rows and presses OK.
+    /// </summary>
+    public static void Edit(FormScenarioEdit form, string table, Action<DataTable> change)
+    {
+        form.Show();
+        ((ComboBox)Get(form, "comboBoxTable")).SelectedItem = table;
+        change((DataTable)Get(form, "displayData"));
+        Click(form, "OK");
+    }
+
+    /// <summary>
+    /// Activates the shown row of the tag in the period, and changes it.
+    /// </summary>
+    public static DataRow Activate(DataTable display, string tag, Action<DataRow> change = null, string period = "*")
+    {
+        DataRow row = display.Select("Tag='" + tag + "' AND Period='" + period + "'")[0];
+        row["Activate"] = true;
+        if (change != null) change(row);
+        return row;
+    }
+
+    public static XmlDocument Xml(string xml)
+    {
+        XmlDocument doc = new XmlDocument();
+        doc.LoadXml(xml);
+        return doc;
+    }
+
+    public static string TempFile(string extension)
+    {
+        return Path.Combine(Path.GetTempPath(), "pimsset-" + Guid.NewGuid() + extension);
+    }
+}
