@@ -133,13 +133,13 @@ static class TestHost
     }
 
     /// <summary>
-    /// Runs the action; each form that opens meanwhile is handed to the next step, which acts on
-    /// it and returns true once done with it. Returns the number of steps taken.
+    /// Runs the action; each form that opens meanwhile, the newest first, is handed once to the
+    /// next step, which acts on it. Returns the number of steps taken.
     /// </summary>
-    public static int WithDialogs(Action action, params Func<Form, bool>[] steps)
+    public static int WithDialogs(Action action, params Action<Form>[] steps)
     {
-        List<Form> before = new List<Form>();
-        foreach (Form f in Application.OpenForms) before.Add(f);
+        List<Form> seen = new List<Form>();
+        foreach (Form f in Application.OpenForms) seen.Add(f);
         int done = 0;
         Timer timer = new Timer();
         timer.Interval = 100;
@@ -148,9 +148,13 @@ static class TestHost
             for (int i = Application.OpenForms.Count - 1; i >= 0 && done < steps.Length; i--)
             {
                 Form form = Application.OpenForms[i];
-                if (!before.Contains(form) && form.Visible)
+                if (!seen.Contains(form) && form.Visible)
                 {
-                    if (steps[done](form)) done++;
+                    // The step runs after the tick, so the timer goes on answering the dialogs
+                    // that the step itself opens.
+                    seen.Add(form);
+                    Action<Form> step = steps[done++];
+                    form.BeginInvoke((MethodInvoker)delegate { step(form); });
                     break;
                 }
             }
@@ -186,13 +190,41 @@ static class TestHost
     }
 
     /// <summary>
-    /// The text of a message box (or any form), its own and its labels'.
+    /// A step that answers a message box with the button, keeping its text in messages.
     /// </summary>
-    public static string Text(Control parent)
+    public static Action<Form> Answer(string button, List<string> messages = null)
     {
-        string text = parent.Text;
-        foreach (Control c in parent.Controls) text += "|" + Text(c);
-        return text;
+        return f =>
+        {
+            if (messages != null) messages.Add((string)Get(f, "msgbox_text"));
+            Click(f, button);
+        };
+    }
+
+    /// <summary>
+    /// A step that types the path into a file dialog and presses its Save or Open button.
+    /// </summary>
+    public static Action<Form> ChooseFile(string path, string button)
+    {
+        return f =>
+        {
+            foreach (Control c in f.Controls)
+            {
+                if (c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown) c.Text = path;
+            }
+            Click(f, button);
+        };
+    }
+
+    public static void ClickMenu(FormScenarioGraph tool, string item)
+    {
+        ((ToolStripMenuItem)Get(tool, item)).PerformClick();
+    }
+
+    public static void ClickToolBar(FormScenarioGraph tool, string button)
+    {
+        ToolBar toolBar = (ToolBar)Get(tool, "toolBar1");
+        Call(tool, "toolBar1_ButtonClick", toolBar, new ToolBarButtonClickEventArgs((ToolBarButton)Get(tool, button)));
     }
 
     public static ScenarioCaseNode BaseCase(ScenarioGraph graph, int number)
