@@ -274,4 +274,37 @@ static class TestHost
     {
         return Path.Combine(Path.GetTempPath(), "pimsset-" + Guid.NewGuid() + extension);
     }
+
+    /// <summary>
+    /// A mouse press (and release) on the graph panel at panel coordinates.
+    /// </summary>
+    public static void Press(FormScenarioGraph tool, double x, double y)
+    {
+        MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, (int)x, (int)y, 0);
+        Call(tool, "ScenarioPanel_MouseDown", Get(tool, "ScenarioPanel"), e);
+        Call(tool, "ScenarioPanel_MouseUp", Get(tool, "ScenarioPanel"), e);
+    }
+
+    public static void Key(FormScenarioGraph tool, Keys key)
+    {
+        Message m = Message.Create(IntPtr.Zero, 0x100, (IntPtr)(int)key, IntPtr.Zero);
+        tool.PreProcessMessage(ref m);
+    }
+
+    public static string Status(FormScenarioGraph tool, int panel)
+    {
+        return ((StatusBar)Get(tool, "statusBar1")).Panels[panel].Text;
+    }
+
+    /// <summary>
+    /// Lays the nodes out as drawing them does, so that their sizes are known.
+    /// </summary>
+    public static void Draw(ScenarioGraph graph)
+    {
+        using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(800, 600))
+        using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap))
+        {
+            graph.DrawGraph(g);
+        }
+    }
 }
