@@ -40,7 +40,7 @@ public class RunTests
         graph.SaveScenario(file, 800, 600);
 
         tool = TestHost.NewTool();
-        ((IScenario)tool).Execute(file);
+        TestHost.WithDialogs(() => ((IScenario)tool).Execute(file));
 
         Assert.False(tool.Visible);
         Assert.True(((IScenario)tool).RunPims());
@@ -60,7 +60,7 @@ public class RunTests
         FormScenarioGraph tool = TestHost.NewTool();
         IScenario scenario = tool;
 
-        scenario.Execute(file);
+        TestHost.WithDialogs(() => scenario.Execute(file));
         Assert.True(scenario.NeedMultipleExecutions);
         XmlDocument first = TestHost.Xml(TestHost.Sent[0][1]);
         Assert.Equal("True", first.DocumentElement.GetAttribute("NeedMultipleExecutions"));
@@ -68,7 +68,7 @@ public class RunTests
         Assert.Equal(new[] { "1", "2" }, Ids(first));
 
         TestHost.Sent.Clear();
-        scenario.GenerateEvaluationNodeCaseXML(file, TestHost.ConnectionString);
+        TestHost.WithDialogs(() => scenario.GenerateEvaluationNodeCaseXML(file, TestHost.ConnectionString));
         XmlDocument second = TestHost.Xml(TestHost.Sent[0][1]);
         Assert.Equal(new[] { "1", "2", "3", "4" }, Ids(second));
         XmlElement evaluation = (XmlElement)second.SelectSingleNode("Cases/Case[@NodeType='EvaluationNode']");

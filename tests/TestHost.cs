@@ -17,6 +17,7 @@ static class TestHost
     public static string Folder = AppDomain.CurrentDomain.BaseDirectory;
     public static List<string[]> Sent = new List<string[]>();
     static string connectionString;
+    static int nesting;
 
     public static void GetData(ref string table, int caseId, ref string xml)
     {
@@ -134,18 +135,22 @@ static class TestHost
 
     /// <summary>
     /// Runs the action; each form that opens meanwhile, the newest first, is handed once to the
-    /// next step, which acts on it. Returns the number of steps taken.
+    /// next step, which acts on it. A form beyond the steps is closed, and the call then fails
+    /// with its text. Returns the number of steps taken.
     /// </summary>
     public static int WithDialogs(Action action, params Action<Form>[] steps)
     {
+        // Only the innermost call answers, when a step calls WithDialogs itself.
+        int level = ++nesting;
         List<Form> seen = new List<Form>();
         foreach (Form f in Application.OpenForms) seen.Add(f);
+        List<string> unexpected = new List<string>();
         int done = 0;
         Timer timer = new Timer();
         timer.Interval = 100;
         timer.Tick += delegate
         {
-            for (int i = Application.OpenForms.Count - 1; i >= 0 && done < steps.Length; i--)
+            for (int i = Application.OpenForms.Count - 1; i >= 0 && level == nesting; i--)
             {
                 Form form = Application.OpenForms[i];
                 if (!seen.Contains(form) && form.Visible)
@@ -153,7 +158,11 @@ static class TestHost
                     // The step runs after the tick, so the timer goes on answering the dialogs
                     // that the step itself opens.
                     seen.Add(form);
-                    Action<Form> step = steps[done++];
+                    Action<Form> step = done < steps.Length ? steps[done++] : f =>
+                    {
+                        unexpected.Add(f.GetType().Name == "MessageBoxForm" ? (string)Get(f, "msgbox_text") : f.Text);
+                        f.Close();
+                    };
                     form.BeginInvoke((MethodInvoker)delegate { step(form); });
                     break;
                 }
@@ -168,7 +177,9 @@ static class TestHost
         {
             timer.Stop();
             timer.Dispose();
+            nesting--;
         }
+        if (unexpected.Count > 0) throw new InvalidOperationException("Unexpected dialog: " + string.Join(" / ", unexpected.ToArray()));
         return done;
     }
 
@@ -249,7 +260,7 @@ static class TestHost
         form.Show();
         ((ComboBox)Get(form, "comboBoxTable")).SelectedItem = table;
         change((DataTable)Get(form, "displayData"));
-        Click(form, "OK");
+        WithDialogs(() => Click(form, "OK"));
     }
 
     /// <summary>
