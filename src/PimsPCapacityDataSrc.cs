@@ -65,6 +65,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             // before ReadData.
             base.LoadData(caseId, modelType);
             ReadData();
+            // The query reads the limits of every case, so only this case's rows are kept.
+            DataTable dt = GetDataTable();
+            foreach (DataRow row in dt.Select())
+            {
+                if (System.Convert.ToInt32(row["CaseID"]) != caseId)
+                {
+                    dt.Rows.Remove(row);
+                }
+            }
         }
     }
 }

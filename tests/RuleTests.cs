@@ -216,8 +216,9 @@ public class RuleTests
             Assert.Equal("GULF", plants.Rows[0]["ModelName"]);
             Assert.False(plants.Columns.Contains("PeriodID"));
             DataTable both = Read(readers, "PROCLIM", PimsModelType.MultiPeriodPlantModel);
+            Assert.Equal(4, both.Rows.Count);
             Assert.True(both.Columns.Contains("PeriodID") && both.Columns.Contains("ModelName"));
-            Assert.Equal(0.9, both.Select("CaseID=2 AND Tag='FCCCNV'")[0]["MarginalValue"]);
+            Assert.Equal(0.9, both.Select("Tag='FCCCNV'")[0]["MarginalValue"]);
         }
         finally
         {
