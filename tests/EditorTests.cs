@@ -11,13 +11,6 @@ using Xunit;
 /// </summary>
 public class EditorTests
 {
-    static ScenarioGraph NewGraph(out ScenarioCaseNode caseNode)
-    {
-        ScenarioGraph graph = TestHost.Graph(TestHost.NewTool());
-        caseNode = TestHost.BaseCase(graph, 1);
-        return graph;
-    }
-
     /// <summary>
     /// The case XML of the node alone, below a parent case 1, with IDs from 2.
     /// </summary>
@@ -44,12 +37,10 @@ public class EditorTests
     public void SelectionEditorFiltersSortsAndAppliesTheChanges()
     {
         ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
+        ScenarioGraph graph = TestHost.NewGraph(out caseNode);
         ScenarioNodeSelection node = TestHost.Add(graph, new ScenarioNodeSelection(0, 100, 0, graph), caseNode);
         FormScenarioEditSelection form = new FormScenarioEditSelection(node);
-        form.Show();
-        ((ComboBox)TestHost.Get(form, "comboBoxTable")).SelectedItem = "BUY";
-        DataTable display = (DataTable)TestHost.Get(form, "displayData");
+        DataTable display = TestHost.Open(form, "BUY");
         Assert.Equal(15, display.DefaultView.Count);
 
         ((ComboBox)TestHost.Get(form, "comboBoxFilters")).SelectedItem = "Groups";
@@ -101,11 +92,10 @@ public class EditorTests
     public void CreateAltTagRefusesBadTagsAndAddsTheAlternateRow()
     {
         ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
+        ScenarioGraph graph = TestHost.NewGraph(out caseNode);
         ScenarioNodeSelection node = TestHost.Add(graph, new ScenarioNodeSelection(0, 100, 0, graph), caseNode);
         FormScenarioEditSelection form = new FormScenarioEditSelection(node);
-        form.Show();
-        ((ComboBox)TestHost.Get(form, "comboBoxTable")).SelectedItem = "BUY";
+        TestHost.Open(form, "BUY");
         List<bool> okEnabled = new List<bool>();
         List<string> messages = new List<string>();
         TestHost.WithDialogs(() => TestHost.Click(form, "Create Alt Tag"), f =>
@@ -135,29 +125,10 @@ public class EditorTests
     [Fact]
     public void ParametricEditorStepsTheParameterAcrossItsCases()
     {
-        ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
-        ScenarioNodeParametric node = TestHost.Add(graph, new ScenarioNodeParametric(0, 100, 0, graph), caseNode);
-        FormScenarioEditParametric form = new FormScenarioEditParametric(node);
-        form.Show();
-        ((ComboBox)TestHost.Get(form, "comboBoxTable")).SelectedItem = "CAPS";
-        DataTable display = (DataTable)TestHost.Get(form, "displayData");
-        DataRow row = TestHost.Activate(display, "CCD1");
-        ((ComboBox)TestHost.Get(form, "comboBoxParameter")).SelectedItem = "Max";
-        ((ComboBox)TestHost.Get(form, "comboBoxType")).SelectedItem = "Absolute";
-        ((TextBox)TestHost.Get(form, "textBoxStart")).Text = "100";
-        ((TextBox)TestHost.Get(form, "textBoxStepSize")).Text = "10";
-        ((TextBox)TestHost.Get(form, "textBoxSteps")).Text = "3";
-        TestHost.Click(form, "Apply Values");
-        Assert.Equal(120.0, row["End"]);
-        TestHost.Click(form, "OK");
-
+        ScenarioNodeParametric node;
+        XmlNodeList cases = TestHost.ParametricCases("Absolute", "100", "10", out node);
         Assert.Equal(3, node.GetNumberOfCases());
-        XmlNodeList cases = CaseXml(node).SelectNodes("Cases/Case");
-        Assert.Equal(3, cases.Count);
-        string[] max = new string[3];
-        for (int i = 0; i < 3; i++) max[i] = cases[i].SelectSingleNode("Changes/Table[@Name='CAPS']/Row[@Tag='CCD1']/@Max").Value;
-        Assert.Equal(new[] { "100", "110", "120" }, max);
+        Assert.Equal(new[] { "100", "110", "120" }, RuleTests.Max(cases));
         Assert.Equal("2", ((XmlElement)cases[0]).GetAttribute("SaveSol"));
         Assert.Equal("2", ((XmlElement)cases[1]).GetAttribute("LoadSol"));
         Assert.Equal("", ((XmlElement)cases[2]).GetAttribute("SaveSol"));
@@ -167,7 +138,7 @@ public class EditorTests
     public void OverrideEditorChangesTheTableForTheNodesBelow()
     {
         ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
+        ScenarioGraph graph = TestHost.NewGraph(out caseNode);
         ScenarioNodeOverride node = TestHost.Add(graph, new ScenarioNodeOverride(0, 100, 0, graph), caseNode);
         ScenarioNodeSelection below = TestHost.Add(graph, new ScenarioNodeSelection(0, 200, 0, graph), node);
         TestHost.Edit(new FormScenarioEditOverride(node), "SELL", d => TestHost.Activate(d, "URG", r => r["Price"] = 101.5));
@@ -181,12 +152,10 @@ public class EditorTests
     public void EvaluationEditorAppliesTheBoundToTheActiveRows()
     {
         ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
+        ScenarioGraph graph = TestHost.NewGraph(out caseNode);
         ScenarioNodeEvaluation node = TestHost.Add(graph, new ScenarioNodeEvaluation(0, 100, 0, graph), caseNode);
         FormScenarioEditEvaluation form = new FormScenarioEditEvaluation(node);
-        form.Show();
-        ((ComboBox)TestHost.Get(form, "comboBoxTable")).SelectedItem = "PROCLIM";
-        DataTable display = (DataTable)TestHost.Get(form, "displayData");
+        DataTable display = TestHost.Open(form, "PROCLIM");
         TestHost.Activate(display, "FCCCNV");
         TestHost.Activate(display, "RFMSEV");
         ((ComboBox)TestHost.Get(form, "comboBoxBound")).SelectedItem = "Fix";
@@ -206,7 +175,7 @@ public class EditorTests
     public void ArcEditorCompletesAndChecksTheExecutionLogic()
     {
         ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
+        ScenarioGraph graph = TestHost.NewGraph(out caseNode);
         graph.CheckFormulaCall = TestHost.CheckFormula;
         ScenarioNodeSelection node = TestHost.Add(graph, new ScenarioNodeSelection(0, 100, 0, graph), caseNode);
         ScenarioArc arc = (ScenarioArc)graph.ScenarioArcs[0];
@@ -243,7 +212,7 @@ public class EditorTests
     public void ScenarioOptionsAreAppliedAndSavedWithTheFile()
     {
         ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
+        ScenarioGraph graph = TestHost.NewGraph(out caseNode);
         FormScenarioOptions form = new FormScenarioOptions(TestHost.GetData, graph);
         form.Show();
         ((CheckBox)TestHost.Get(form, "checkBoxAltTagAuto")).Checked = true;

@@ -14,13 +14,6 @@ using Xunit;
 /// </summary>
 public class RuleTests
 {
-    static ScenarioGraph NewGraph(out ScenarioCaseNode caseNode)
-    {
-        ScenarioGraph graph = TestHost.Graph(TestHost.NewTool());
-        caseNode = TestHost.BaseCase(graph, 1);
-        return graph;
-    }
-
     static string Refusal(Action add)
     {
         return Assert.Throws<ArgumentException>(add).Message;
@@ -30,7 +23,7 @@ public class RuleTests
     public void ArcsThatMakeACycleOrBreakTheEvaluationRulesAreRefused()
     {
         ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
+        ScenarioGraph graph = TestHost.NewGraph(out caseNode);
         ScenarioNodeSelection a = TestHost.Add(graph, new ScenarioNodeSelection(0, 100, 0, graph), caseNode);
         ScenarioNodeEvaluation evaluation = TestHost.Add(graph, new ScenarioNodeEvaluation(0, 200, 0, graph), a);
         ScenarioNodeSelection b = TestHost.Add(graph, new ScenarioNodeSelection(0, 300, 0, graph), evaluation);
@@ -55,7 +48,7 @@ public class RuleTests
     public void ClicksPickTheTopmostNodeAndAnywhereOnASteepArc()
     {
         ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
+        ScenarioGraph graph = TestHost.NewGraph(out caseNode);
         caseNode.X = 0;
         ScenarioNodeSelection under = TestHost.Add(graph, new ScenarioNodeSelection(400, 100, 0, graph), null);
         ScenarioNodeSelection over = TestHost.Add(graph, new ScenarioNodeSelection(430, 120, 0, graph), null);
@@ -73,42 +66,28 @@ public class RuleTests
     }
 
     [Fact]
-    public void ParametricStepsAreAbsolutePercentOrDeltaOfTheParameter()
+    public void ParametricStepsArePercentOrDeltaOfTheParameter()
     {
-        Assert.Equal(new[] { "100", "110", "120" }, ParametricMax("Absolute", "100", "10"));
-        Assert.Equal(new[] { "75", "112.5", "150" }, ParametricMax("Percent", "0.5", "0.25"));
-        Assert.Equal(new[] { "160", "165", "170" }, ParametricMax("Delta", "10", "5"));
+        ScenarioNodeParametric node;
+        Assert.Equal(new[] { "75", "112.5", "150" }, Max(TestHost.ParametricCases("Percent", "0.5", "0.25", out node)));
+        Assert.Equal(new[] { "160", "165", "170" }, Max(TestHost.ParametricCases("Delta", "10", "5", out node)));
     }
 
     /// <summary>
-    /// The Max of the crude unit's capacity (150) in the three cases of a parametric node.
+    /// The Max of the crude unit's capacity (150 in the model) in each case.
     /// </summary>
-    static string[] ParametricMax(string type, string start, string size)
+    public static string[] Max(XmlNodeList cases)
     {
-        ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
-        ScenarioNodeParametric node = TestHost.Add(graph, new ScenarioNodeParametric(0, 100, 0, graph), caseNode);
-        FormScenarioEditParametric form = new FormScenarioEditParametric(node);
-        form.Show();
-        ((ComboBox)TestHost.Get(form, "comboBoxTable")).SelectedItem = "CAPS";
-        TestHost.Activate((DataTable)TestHost.Get(form, "displayData"), "CCD1");
-        ((ComboBox)TestHost.Get(form, "comboBoxParameter")).SelectedItem = "Max";
-        ((ComboBox)TestHost.Get(form, "comboBoxType")).SelectedItem = type;
-        ((TextBox)TestHost.Get(form, "textBoxStart")).Text = start;
-        ((TextBox)TestHost.Get(form, "textBoxStepSize")).Text = size;
-        ((TextBox)TestHost.Get(form, "textBoxSteps")).Text = "3";
-        TestHost.Click(form, "Apply Values");
-        TestHost.Click(form, "OK");
-        XmlDocument xml = TestHost.Xml(graph.ConvertScenariosToCaseXML());
-        XmlNodeList max = xml.SelectNodes("Cases/Case[@NodeType='ParametricNode']/Changes/Table/Row[@Tag='CCD1']/@Max");
-        return new[] { max[0].Value, max[1].Value, max[2].Value };
+        string[] max = new string[cases.Count];
+        for (int i = 0; i < max.Length; i++) max[i] = cases[i].SelectSingleNode("Changes/Table[@Name='CAPS']/Row[@Tag='CCD1']/@Max").Value;
+        return max;
     }
 
     [Fact]
     public void CaseXmlNumbersTheCasesBelowTheirParentsWithTheExecuteFlag()
     {
         ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
+        ScenarioGraph graph = TestHost.NewGraph(out caseNode);
         ScenarioNodeSelection selection = TestHost.Add(graph, new ScenarioNodeSelection(0, 100, 0, graph), caseNode);
         TestHost.Edit(new FormScenarioEditSelection(selection), "BUY", d => { TestHost.Activate(d, "ANS"); TestHost.Activate(d, "BRT"); });
         ScenarioNodeOverride below = TestHost.Add(graph, new ScenarioNodeOverride(0, 200, 0, graph), selection);
@@ -129,7 +108,7 @@ public class RuleTests
     public void SetFileRoundTripsEveryNodeKindArcAndSetting()
     {
         ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
+        ScenarioGraph graph = TestHost.NewGraph(out caseNode);
         ScenarioNodeSelection selection = TestHost.Add(graph, new ScenarioNodeSelection(0, 100, 0, graph), caseNode);
         TestHost.Edit(new FormScenarioEditSelection(selection), "SELL", d => TestHost.Activate(d, "URG", r => r["Min"] = 25.0));
         selection.UserTitle = "Gasoline";
@@ -311,7 +290,7 @@ public class RuleTests
     public void SortingInTheEditorReachesTheNodeOnlyWhenApplied()
     {
         ScenarioCaseNode caseNode;
-        ScenarioGraph graph = NewGraph(out caseNode);
+        ScenarioGraph graph = TestHost.NewGraph(out caseNode);
         ScenarioNodeSelection node = TestHost.Add(graph, new ScenarioNodeSelection(0, 100, 0, graph), caseNode);
         TestHost.Edit(new FormScenarioEditSelection(node), "BUY", d => TestHost.Activate(d, "ANS"));
         node.SortOrder = new ArrayList { "Tag" };

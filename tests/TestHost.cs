@@ -257,10 +257,28 @@ static class TestHost
     /// </summary>
     public static void Edit(FormScenarioEdit form, string table, Action<DataTable> change)
     {
+        change(Open(form, table));
+        WithDialogs(() => Click(form, "OK"));
+    }
+
+    /// <summary>
+    /// Opens the editor on the table and returns the rows it shows.
+    /// </summary>
+    public static DataTable Open(FormScenarioEdit form, string table)
+    {
         form.Show();
         ((ComboBox)Get(form, "comboBoxTable")).SelectedItem = table;
-        change((DataTable)Get(form, "displayData"));
-        WithDialogs(() => Click(form, "OK"));
+        return (DataTable)Get(form, "displayData");
+    }
+
+    /// <summary>
+    /// The graph of a new tool window, with the base case 1.
+    /// </summary>
+    public static ScenarioGraph NewGraph(out ScenarioCaseNode caseNode)
+    {
+        ScenarioGraph graph = Graph(NewTool());
+        caseNode = BaseCase(graph, 1);
+        return graph;
     }
 
     /// <summary>
@@ -317,5 +335,26 @@ static class TestHost
         {
             graph.DrawGraph(g);
         }
+    }
+
+    /// <summary>
+    /// The cases of a parametric node below the base case that steps the crude unit's Max three
+    /// times, as its editor sets it up.
+    /// </summary>
+    public static XmlNodeList ParametricCases(string type, string start, string size, out ScenarioNodeParametric node)
+    {
+        ScenarioCaseNode caseNode;
+        ScenarioGraph graph = NewGraph(out caseNode);
+        node = Add(graph, new ScenarioNodeParametric(0, 100, 0, graph), caseNode);
+        FormScenarioEditParametric form = new FormScenarioEditParametric(node);
+        Activate(Open(form, "CAPS"), "CCD1");
+        ((ComboBox)Get(form, "comboBoxParameter")).SelectedItem = "Max";
+        ((ComboBox)Get(form, "comboBoxType")).SelectedItem = type;
+        ((TextBox)Get(form, "textBoxStart")).Text = start;
+        ((TextBox)Get(form, "textBoxStepSize")).Text = size;
+        ((TextBox)Get(form, "textBoxSteps")).Text = "3";
+        Click(form, "Apply Values");
+        WithDialogs(() => Click(form, "OK"));
+        return Xml(graph.ConvertScenariosToCaseXML()).SelectNodes("Cases/Case[@NodeType='ParametricNode']");
     }
 }
