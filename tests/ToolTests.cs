@@ -51,6 +51,7 @@ public class ToolTests
         // New asks to save first; No leaves an empty graph and no file name.
         Assert.Equal(1, TestHost.WithDialogs(() => TestHost.ClickMenu(tool, "menuItemFileNew"), TestHost.Answer("No")));
         Assert.Equal(0, TestHost.Graph(tool).ScenarioNodes.Count);
+        Assert.NotNull(TestHost.Graph(tool).CheckFormulaCall);
         Assert.Equal("Scenario Evaluation Tool", tool.Text);
 
         tool.Size = new System.Drawing.Size(600, 400);
