@@ -18,13 +18,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 
 		private ArrayList m_Tags;
 
-		public FormCreateAltTag(string Tag, string Text, ArrayList Tags)
+		public FormCreateAltTag(string Tag, string TagText, ArrayList Tags)
 		{
 			InitializeComponent();
 
 			m_Tags = Tags;
 			this.Text = Strings.CreateAltTag;
-			this.labelTag.Text = Strings.Tag + ": " + Tag + "  " + Text;
+			this.labelTag.Text = Strings.Tag + ": " + Tag + "  " + TagText;
 		}
 
 		public string AltTag
