@@ -31,10 +31,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             backBrush = new SolidBrush(Utilities.ColorReadOnly);    
             if (!this.ReadOnly)
             {
+                backBrush.Dispose();
                 backBrush = new SolidBrush(Utilities.ColorNormal);               
             }            
             foreBrush = new SolidBrush(Utilities.ColorText);
             base.Paint(g, bounds, source, rowNum, backBrush, foreBrush, alignToRight);
+            // The brushes are made here for this paint only.
+            backBrush.Dispose();
+            foreBrush.Dispose();
         }
     }
 }

@@ -405,8 +405,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                 if (listBoxAutoComplete.Visible)
                 {
                     // Marking a match lets Return, Tab or Space insert the highlighted item even
-                    // when the typed prefix matched nothing.
-                    wordMatched = true;                              
+                    // when the typed prefix matched nothing, once an item is highlighted.
+                    wordMatched = listBoxAutoComplete.SelectedIndex != -1;
                     if (listBoxAutoComplete.SelectedIndex > 0)
                     {
                         listBoxAutoComplete.SelectedIndex--;
@@ -493,9 +493,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                         e.SuppressKeyPress = true;
                     }
                     // The Shift key on its own (code 16) also arrives here, so the list stays open
-                    // while Shift is held, for example on the way to a colon.
+                    // while Shift is held, for example on the way to a colon. Hiding it ends the
+                    // typed prefix.
                     if (!e.Shift)
+                    {
                         listBoxAutoComplete.Hide();
+                        typed = "";
+                    }
                 }
             }
             else if (!listBoxAutoComplete.Visible)
@@ -639,7 +643,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             }
             else
             {
-                currentPath = currentPath + ":" + path;
+                currentPath = (currentPath != "" ? currentPath + ":" : "") + path;
             }
             for(int i =0; i < treeNodes.Count; i++)
             {
@@ -745,17 +749,17 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
         }
 
         /// <summary>
-        /// Acts only when wordMatched is set and an item is selected. It replaces the span from
-        /// caret - typed.Length to caret + typed.Length, clamped to the text end. For example, with
-        /// the caret at 10 and typed "ob", characters 8 to 12 are replaced.
+        /// Acts only when wordMatched is set and an item is selected. It replaces the typed prefix,
+        /// the span from caret - typed.Length to the caret. For example, with the caret at 10 and
+        /// typed "ob", characters 8 and 9 are replaced.
         /// </summary>
         private void selectItem()
         {
-            if (wordMatched)
+            if (wordMatched && listBoxAutoComplete.SelectedItem != null)
             {
                 int currentCaret = richTextBoxLogic.SelectionStart;
                 int lastWordStart = richTextBoxLogic.SelectionStart - typed.Length;
-                int lastWordEnd = richTextBoxLogic.SelectionStart + typed.Length;
+                int lastWordEnd = richTextBoxLogic.SelectionStart;
                 if (lastWordEnd >= richTextBoxLogic.Text.Length) //Set it to the last index
                     lastWordEnd = richTextBoxLogic.Text.Length;
 

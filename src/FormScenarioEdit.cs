@@ -1391,6 +1391,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                 }
             }
             g.Dispose();
+            sf.Dispose();
             newWidth += SpaceNeededForIcons;
 
             // size to the max of header or data

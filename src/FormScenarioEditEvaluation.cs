@@ -289,20 +289,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
         /// </summary>
         protected override void PerformActivationAction(DataRow Row, int RowIndex, Boolean State)
         {
-            // A row index of -1 means the row has no grid cell to refresh.
-            if (RowIndex != -1)
+            if (State)
             {
-                if (State)
+                string bound = Row["Bound"].ToString();
+                if (String.IsNullOrEmpty(bound))
                 {
-                    string bound = Row["Bound"].ToString();
-                    if (String.IsNullOrEmpty(bound))
-                    {
-                        Row["Bound"] = Utilities.BoundMin;
-                        int i = dataGrid1.Columns["Bound"].Index;
-                        // Refreshes only this cell, because the grid does not always redraw a
-                        // value written straight to the DataRow.
+                    Row["Bound"] = Utilities.BoundMin;
+                    int i = dataGrid1.Columns["Bound"].Index;
+                    // Refreshes only this cell, because the grid does not always redraw a
+                    // value written straight to the DataRow. A row index of -1 means the row
+                    // has no grid cell to refresh.
+                    if (RowIndex != -1)
                         dataGrid1.UpdateCellValue(i, RowIndex);
-                    }
                 }
             }
         }

@@ -652,7 +652,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 				int cases  = Convert.ToInt32(textBoxSteps.Text);
 				foreach (DataRowView drv in displayData.DefaultView) 
 				{
-					if ((bool)drv.Row["Activate"]) 
+					if (drv.Row["Activate"] != System.DBNull.Value && (bool)drv.Row["Activate"]) 
 					{
 						if (comboBoxType.Text == Utilities.ParametricTypeAbsolute) 
 						{
@@ -744,7 +744,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 		
 			foreach (DataRowView drv in displayData.DefaultView) 
 			{
-				if ((bool)drv.Row["Activate"])
+				if (drv.Row["Activate"] != System.DBNull.Value && (bool)drv.Row["Activate"])
 				{
 					double factor = 1;
 					// A missing Factor becomes 1 and is written back, so later Delta reads of the
@@ -773,12 +773,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 							// Delta
 						else if (comboBoxType.Text == Utilities.ParametricTypeDelta) 
 						{							
-							start = Convert.ToDouble(drv.Row[parameter]) + Convert.ToDouble(drv.Row[parameter]);
+							start = Convert.ToDouble(drv.Row[parameter]) + Convert.ToDouble(textBoxStart.Text) * factor;
 						}
 							// Percentage
 						else if (comboBoxType.Text == Utilities.ParametricTypePercent) 
 						{							
-							start = Convert.ToDouble(drv.Row[parameter]) * Convert.ToDouble(drv.Row[parameter]);
+							start = Convert.ToDouble(drv.Row[parameter]) * Convert.ToDouble(textBoxStart.Text);
 						}
 					} 
 					else 
@@ -799,9 +799,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 						}
 						if (comboBoxType.Text == Utilities.ParametricTypePercent) 
 						{
-							// In Percent mode, the step is scaled by the start that was just
-							// computed for this row.
-							size *= start;
+							// In Percent mode, the step is a fraction of the row's base value, as
+							// Apply Values makes it.
+							size *= Convert.ToDouble(drv.Row[parameter]);
 						}
 					}
 					else 

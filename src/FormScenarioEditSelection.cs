@@ -317,6 +317,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET{
                     valueColumn = "Price";
                 }
 
+                // The boxes are read before any row changes, so text that is not a number changes
+                // no row.
+                double min = minText != string.Empty ? Convert.ToDouble(minText) : 0;
+                double max = maxText != string.Empty ? Convert.ToDouble(maxText) : 0;
+                double value = valueText != string.Empty ? Convert.ToDouble(valueText) : 0;
+
                 int checkedRows = 0;
                 // This iterates the sorted or filtered view, so rows hidden by the view filter are
                 // never changed.
@@ -332,15 +338,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET{
                     // An empty box leaves that column untouched on every row.
                     if (minText != string.Empty)
                     {
-                        rowView.Row["Min"] = Convert.ToDouble(minText);
+                        rowView.Row["Min"] = min;
                     }
                     if (maxText != string.Empty)
                     {
-                        rowView.Row["Max"] = Convert.ToDouble(maxText);
+                        rowView.Row["Max"] = max;
                     }
                     if (valueText != string.Empty)
                     {
-                        rowView.Row[valueColumn] = Convert.ToDouble(valueText);
+                        rowView.Row[valueColumn] = value;
                     }
                 }
 

@@ -1497,9 +1497,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			string xmlData = string.Empty;
 			try
 			{ 
-				if (!string.IsNullOrEmpty(setFile))
+				// Nothing is sent when the file does not load.
+				if (!string.IsNullOrEmpty(setFile) && LoadFile(setFile))
 				{ 
-					LoadFile(setFile);
 					string XML = Graph.ConvertScenariosToCaseXML();
 					bRunPims = true;
 
@@ -1645,9 +1645,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 
 		/// <summary>
 		/// Loads the graph and restores the saved window size; zero or negative sizes keep the
-		/// current size.
+		/// current size. Returns false when the load failed; the error has then been shown.
 		/// </summary>
-		private void LoadFile(string FileName)
+		private bool LoadFile(string FileName)
 		{
 			try
 			{
@@ -1655,18 +1655,20 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 				// reach here without Launch.
 				Graph.GetDataCall = this.GetData;
 				int width, height;
-				Graph.LoadScenario(FileName, out width, out height);
+				bool loaded = Graph.LoadScenario(FileName, out width, out height);
 				if (width > 0) this.Width = width;
 				if (height > 0) this.Height = height;
-				// The file name is set only after a successful load; on failure the old name
-				// stays.
+				// The file name is set once LoadScenario returns, whether or not it reported a
+				// failure; only an exception here keeps the old name.
 				this.FileName = FileName;
 				ScenarioPanel.Invalidate();
+				return loaded;
 			}
 			catch (System.Exception exc)
 			{
 				System.Windows.Forms.MessageBox.Show(exc.Message);
 			}
+			return false;
 		}
 
 		private void menuItemExit_Click(object sender, System.EventArgs e)
@@ -1705,6 +1707,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			}
 			FileName = string.Empty;
 			Graph = new ScenarioGraph(ScenarioPanel);
+			Graph.GetDataCall = this.GetData;
 			Graph.CheckFormulaCall = this.CheckFormula;
 			ScenarioPanel.Invalidate();
 			Invalidate();
@@ -1775,6 +1778,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			}
 			FileName = string.Empty;
 			Graph = new ScenarioGraph(ScenarioPanel);
+			Graph.GetDataCall = this.GetData;
 			Graph.CheckFormulaCall = this.CheckFormula;
 			ScenarioPanel.Invalidate();
 			Invalidate();
@@ -1806,7 +1810,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 				// Unlike Launch this compares with the directory without a trailing backslash.
 				if (FileName != string.Empty && FileName != CurrentDir)
 				{
-					LoadFile(SetFile);
+					// Nothing is sent when the file does not load.
+					if (!LoadFile(SetFile))
+						return;
 				}
 				bRunPims = true;
 				string strAction = Utilities.Run;

@@ -97,6 +97,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 		private void InitializeAltTag()
 		{
 			this.checkBoxAltTagAuto.Checked = SETSettings.Singleton.AltTagAutoCreate;
+			// Checked raises no event when it does not change, so the controls are set here too.
+			this.checkBoxAltTagAuto_CheckedChanged(this, EventArgs.Empty);
 
 			this.textBoxAltTagCharacter.Text = SETSettings.Singleton.AltTagCharacter;
 
@@ -489,7 +491,20 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 		/// <returns>True if input is Validated</returns>
 		private bool ValidateOptions()
 		{
-			return ValidateCaseIDOptions();
+			return ValidateSELOptions() && ValidateCaseIDOptions();
+		}
+		/// <summary>
+		/// The tolerance must be a number, since SaveSELOptions converts it.
+		/// </summary>
+		private bool ValidateSELOptions()
+		{
+			double tolerance;
+			if (double.TryParse(this.textBoxSELTolerance.Text, out tolerance))
+			{
+				return true;
+			}
+			MessageBox.Show(this.textBoxSELTolerance.Text + ": " + rm.GetString("SETDataValidationErrror"), rm.GetString("SETDataValidation"), MessageBoxButtons.OK);
+			return false;
 		}
 		private bool ValidateCaseIDOptions()
 		{

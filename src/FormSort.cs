@@ -271,7 +271,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			m_SortedColumns.Clear();
 			foreach(string SortedColumn in listBoxSortedColumns.Items)
 			{
-				m_SortedColumns.Add(SortedColumn);
+				// The list shows header forms; the caller's list holds column names.
+				m_SortedColumns.Add(Utilities.ConvertToOriginalColumnName(SortedColumn));
 			}
 			// The direction is read only on OK; closing any other way keeps the value passed in.
 			m_SortAscend = checkBoxAscending.Checked;

@@ -175,24 +175,24 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 		}
 
 		/// <summary>
-		/// Gets the point where the arc begins (the start node's position adjusted to the bottom middle)
+		/// Gets the point where the drawn arc begins (see ArcPoints)
 		/// </summary>
 		private Point3D StartPoint
 		{
 			get
 			{
-				return new Point3D(StartNode.X + StartNode.Width/2,StartNode.Y + StartNode.Height,StartNode.Z);
+				return new Point3D(ArcPoints()[0].X, ArcPoints()[0].Y, StartNode.Z);
 			}
 		}
 
 		/// <summary>
-		/// Gets the position of the end point of the arc
+		/// Gets the position of the end point of the drawn arc (see ArcPoints)
 		/// </summary>
 		private Point3D EndPoint
 		{
 			get
 			{
-				return new Point3D(EndNode.X + EndNode.Width/2,EndNode.Y, EndNode.Z);
+				return new Point3D(ArcPoints()[1].X, ArcPoints()[1].Y, EndNode.Z);
 			}
 		}
 
@@ -208,8 +208,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			set
 			{
 				m_ArcType = value;
-				// A new pen is built on every type change. ArcType values not listed keep the
-				// previous pen, and only its end cap is reset.
+				// A new pen is built on every type change, and the previous one is disposed.
+				// ArcType values not listed keep the previous pen, and only its end cap is reset.
+				Pen oldPen = ArcPen;
 				if (m_ArcType == ScenarioArcType.Normal)
 				{
 					ArcPen = new Pen(Utilities.ArcColorNormal);
@@ -222,6 +223,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 				{
 					ArcPen = new Pen(Utilities.ArcColorSelectionLink);
 				}				
+				if (oldPen != ArcPen)
+					oldPen.Dispose();
 				ArcPen.EndCap  = System.Drawing.Drawing2D.LineCap.ArrowAnchor;
 			}
 		}
@@ -284,8 +287,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 		/// <returns>true if the click was within the bounds of the arc, false otherwise</returns>
 		public bool WithinBounds(double PosX, double PosY)
 		{
-            // Hit-testing always uses the bottom-centre to top-centre points. For ParametricLink
-            // arcs, which are drawn side to side by ArcPoints, these are not the drawn points.
+            // Hit-testing uses the drawn points, so ParametricLink arcs are tested side to side.
             Double deltaY = EndPoint.Y - StartPoint.Y;
             Double deltaX = EndPoint.X - StartPoint.X;
             Double minX = Math.Min(StartPoint.X, EndPoint.X);
@@ -330,10 +332,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			// Width/|sin(theta)|, where theta is the angle of the perpendicular. For a 45 degree
 			// line with Width 5, the vertical band is about 7.1.
 			Double height = Math.Abs(Width / Math.Sin(theta));
-			// The band is centred on the infinite line through both points, with no clipping to
-			// minX/maxX. A click beyond either end can still count when it lies on the line's
-			// extension.
-			return ((PosY >= (slope*(PosX - StartPoint.X) + StartPoint.Y - (height/2.0))) && (PosY <= (slope*(PosX - StartPoint.X) + StartPoint.Y + (height/2.0))));
+			// The band is centred on the line through both points and clipped to minX/maxX, so a
+			// click on the line's extension beyond either end does not count.
+			return (PosX >= minX) && (PosX <= maxX) && ((PosY >= (slope*(PosX - StartPoint.X) + StartPoint.Y - (height/2.0))) && (PosY <= (slope*(PosX - StartPoint.X) + StartPoint.Y + (height/2.0))));
 		}
         
 

@@ -295,8 +295,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			XmlElement CaseNumElement = XmlDoc.CreateElement(Utilities.XMLElementCaseNumber);
 			CaseNumElement.SetAttribute(Utilities.XMLAttributeValue,this.m_CaseNumber.ToString());
 			XmlElement CaseDescrip = XmlDoc.CreateElement(Utilities.XMLElementCaseDescription);
-			// A null description throws here, because ToString is called on it.
-			CaseDescrip.SetAttribute(Utilities.XMLAttributeValue, this.m_CaseDescription.ToString());
+			// A null description is written as an empty value.
+			CaseDescrip.SetAttribute(Utilities.XMLAttributeValue, this.m_CaseDescription + "");
 
 			CaseElement.AppendChild(CaseNumElement);
 			CaseElement.AppendChild(CaseDescrip);

@@ -674,13 +674,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                 Node.SaveXML(iRoot, iDoc);
             foreach (ScenarioArc Arc in ScenarioArcList)
                 Arc.SaveXML(iRoot, iDoc);
-            // The writer is not inside a using block, so if Write throws, the file handle stays
-            // open until the writer is finalised.
-            StreamWriter iSW = new StreamWriter(FileName);
-            iSW.Write(iDoc.InnerXml);
-            iSW.Close();
-
-            Thread.CurrentThread.CurrentCulture = oldCi;
+            // The writer is closed and the culture restored even when writing fails.
+            try
+            {
+                using (StreamWriter iSW = new StreamWriter(FileName))
+                    iSW.Write(iDoc.InnerXml);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = oldCi;
+            }
         }
         
         /// <summary>
@@ -689,11 +692,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
         /// <param name="FileName">The name of the file.</param>
         /// <param name="Width">The width of the window from when the scenario was saved.</param>
         /// <param name="Height">The Height of the window from when the scenario was saved.</param>
-        public void LoadScenario(string FileName, out int Width, out int Height)
+        public bool LoadScenario(string FileName, out int Width, out int Height)
         {
             // Width and Height stay 0 when their attributes are missing or empty, or when loading
-            // fails.
+            // fails. Returns false when loading failed.
             Width = Height = 0;
+            bool loaded = false;
             // make sure we use en-US to prevent internationalization issues
             CultureInfo oldCi = Thread.CurrentThread.CurrentCulture;
             CultureInfo ci = new CultureInfo("en-US");
@@ -768,12 +772,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                 // New nodes get IDs above every loaded ID. For example, with loaded IDs 1, 4 and
                 // 7, the next ID is 8.
                 SETSettings.Singleton.CurrentNodeID = iMaxID + 1;
+                loaded = true;
             }
             catch (Exception Ex)
             {
                 System.Windows.Forms.MessageBox.Show(Ex.Message);
             }
             Thread.CurrentThread.CurrentCulture = oldCi;
+            return loaded;
         }
         #endregion
         

@@ -589,7 +589,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			ArrayList parents = GetParents();
 			foreach (ScenarioNode parent in parents)
 			{
-				if (parent is ScenarioCaseNode)
+				if (node == null && parent is ScenarioCaseNode)
 				{
 					node = (ScenarioCaseNode)parent;
 				}
@@ -646,11 +646,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 				foreach (ScenarioNode node in GetParents())
 				{
 					CurrentData = node.GetData(PimsTable);
-					CurrentData.CaseSensitive = true;
-					// A copy is stored, so later edits here never reach the parent's table.
-					DataTable NewData = CurrentData.Copy();
+					// A parent that does not hold the table is skipped.
 					if (CurrentData != null)
 					{
+						CurrentData.CaseSensitive = true;
+						// A copy is stored, so later edits here never reach the parent's table.
+						DataTable NewData = CurrentData.Copy();
 						if (BaseData.Tables.Contains(PimsTable))
 							BaseData.Tables.Remove(PimsTable);
 						BaseData.Tables.Add(NewData);
@@ -1003,9 +1004,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 					Notes.Add(strNote);
 				}
 
+				XmlNode UserTitle = ScenarioNode.SelectSingleNode(Utilities.XMLElementUserTitle);
+				if (UserTitle != null)
+				{
+					string UserStrTitle = 
+						Utilities.XmlGetAttribute(UserTitle.Attributes[Utilities.XMLAttributeValue]);
+					m_UserTitle = UserStrTitle;
+				}
+
 				// The delta rows are rebuilt against the parent's data. If no parent supplies the
-				// table, the method returns here, which skips the user title and the final
-				// IsChanged.
+				// table, the method returns here, which skips the final IsChanged.
 				if (PimsTable != "")
 				{
 					GetData(PimsTable, false);
@@ -1090,14 +1098,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 					Utilities.RemovePrimaryKeys(currentBase);
 				}
 
-				XmlNode UserTitle = ScenarioNode.SelectSingleNode(Utilities.XMLElementUserTitle);
-				if (UserTitle != null)
-				{
-					string UserStrTitle = 
-						Utilities.XmlGetAttribute(UserTitle.Attributes[Utilities.XMLAttributeValue]);
-					m_UserTitle = UserStrTitle;
-				}
-				
 				IsChanged = true;
 			}
 			catch (Exception ex)

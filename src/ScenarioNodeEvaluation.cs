@@ -194,6 +194,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			
 			FormScenarioEditEvaluation frm = new FormScenarioEditEvaluation(this);
 			frm.ShowDialog();
+			frm.Dispose();
 			this.Graph.panelParent.Invalidate();
 		} 
 	
@@ -295,8 +296,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 
 					// When Bound names a column of the row, that column's value is written.
 					// Otherwise the bound is written with the value 0, except for a PROCLIM fixed
-					// bound, where Min and Max are both set to the row's Max.
-					string strBound = (string)dr["Bound"];
+					// bound, where Min and Max are both set to the row's Max. A row whose bound was
+					// never set takes Min, as checking it in the editor does.
+					string strBound = string.IsNullOrEmpty(dr["Bound"] as string) ? Utilities.BoundMin : (string)dr["Bound"];
 					if (!dr.Table.Columns.Contains(strBound))
 					{
 						Double val=0;

@@ -269,6 +269,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			
 			FormScenarioEditOverride frm = new FormScenarioEditOverride(this);
 			frm.ShowDialog();
+			frm.Dispose();
 			this.Graph.panelParent.Invalidate();
 		} 
 	

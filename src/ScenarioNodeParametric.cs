@@ -250,6 +250,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 		{
 			FormScenarioEditParametric dialog = new FormScenarioEditParametric(this);
 			dialog.ShowDialog();
+			dialog.Dispose();
             Graph.panelParent.Invalidate();
 		}
 		#endregion
@@ -287,15 +288,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 				element.SetAttribute(Utilities.XMLAttributeGenerate, 
 					this.Generate ? Utilities.BoolTrue : Utilities.BoolFalse);
 				// Each case but the last saves its solution under its own ID, and each case but
-				// the first loads from ID - 1. This chains the steps so that each case starts from
-				// the previous solution, which assumes the IDs are consecutive.
+				// the first loads from the previous step's ID. This chains the steps so that each
+				// case starts from the previous solution, even when child cases take IDs between
+				// the steps.
 				if (i < (Steps - 1))
 				{
 					element.SetAttribute(Utilities.XMLAttributeSaveSol, ID.ToString());
 				}
 				if (i > 0)
 				{
-					element.SetAttribute(Utilities.XMLAttributeLoadSol, (ID - 1).ToString());
+					element.SetAttribute(Utilities.XMLAttributeLoadSol, IDArray[i - 1].ToString());
 				}
 
 				XmlElement changes = XmlDoc.CreateElement(Utilities.XMLElementChanges);
@@ -750,9 +752,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                             double startValue = drow["Start"] == DBNull.Value ?
                                 0 : Convert.ToDouble(drow["Start"]);
                             // In percent mode Start holds the base already scaled by StartValue,
-                            // so this multiplies by the factor again. The formula is kept as it
-                            // stands because output depends on it.
-                            oldValue = startValue * (StartValue + (StepSize * i));
+                            // so the step scales the base value itself.
+                            oldValue = oldValue * (StartValue + (StepSize * i));
                         }
                         else if (Type == Utilities.ParametricTypeDelta)
                         {
@@ -930,7 +931,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 					{
 						double startValue = drow["Start"] == DBNull.Value ? 
 							0 : Convert.ToDouble(drow["Start"]);
-						oldValue = startValue * (StartValue + (StepSize * StepNumber));
+						// Start already holds the base scaled by StartValue, so the step scales
+						// the base value itself.
+						oldValue = oldValue * (StartValue + (StepSize * StepNumber));
 					}
 					else if (Type == Utilities.ParametricTypeDelta)
 					{

@@ -126,6 +126,7 @@ namespace  Belnelia.SupplyChain.PIMS.PimsSET
 		{
 			FormScenarioEditSelection formNode = new FormScenarioEditSelection(this);
 			formNode.ShowDialog();
+			formNode.Dispose();
 			Graph.panelParent.Invalidate();
 		}
 		public string Min
@@ -356,7 +357,8 @@ namespace  Belnelia.SupplyChain.PIMS.PimsSET
 					newAltTagsTable.Clear();
 				}
 				if (DeltaData != null) {
-					foreach (DataRow row in DeltaData.Rows) {
+					// A copy of the rows is walked, because deleting an added row removes it.
+					foreach (DataRow row in DeltaData.Select()) {
 						if (row["Alt"] != DBNull.Value) {
 							row.Delete();
 						}

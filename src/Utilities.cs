@@ -887,7 +887,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 					if (!IsAttribCol(c.ColumnName) && !IsActivityOrMarginalCol(c.ColumnName))
 					{
 						if (DiffRow[c.ColumnName].ToString() != ""
-							&& DiffRow[c.ColumnName] != selRows[0][c.ColumnName])
+							&& !DiffRow[c.ColumnName].Equals(selRows[0][c.ColumnName]))
 						{
 							retVal.Add(c.ColumnName, DiffRow[c.ColumnName]);
 						}
@@ -1517,8 +1517,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			return arrayPeriod;
 		}
 		/// <summary>
-		/// Only key columns that exist are used. The array is sized for every key, so a missing key
-		/// column leaves a null slot in it.
+		/// Only key columns that exist are used; the array is cut to those found.
 		/// </summary>
 		public static void  SetPrimaryKeys(DataTable BaseTable)
 		{
@@ -1533,6 +1532,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 					pCols[i++] = pCol;
 				}
 			}
+			Array.Resize(ref pCols, i);
 			if (pCols.Length != 0)
 			{
 				BaseTable.PrimaryKey = pCols;

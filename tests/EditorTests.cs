@@ -132,6 +132,13 @@ public class EditorTests
         Assert.Equal("2", ((XmlElement)cases[0]).GetAttribute("SaveSol"));
         Assert.Equal("2", ((XmlElement)cases[1]).GetAttribute("LoadSol"));
         Assert.Equal("", ((XmlElement)cases[2]).GetAttribute("SaveSol"));
+
+        // A node below takes case IDs between the steps; each step still loads the one before.
+        ScenarioGraph graph = (ScenarioGraph)TestHost.Get(node, "Graph");
+        TestHost.Add(graph, new ScenarioNodeOverride(0, 200, 0, graph), node);
+        cases = TestHost.Xml(graph.ConvertScenariosToCaseXML()).SelectNodes("Cases/Case[@NodeType='ParametricNode']");
+        Assert.Equal(((XmlElement)cases[0]).GetAttribute("ID"), ((XmlElement)cases[1]).GetAttribute("LoadSol"));
+        Assert.Equal(((XmlElement)cases[1]).GetAttribute("ID"), ((XmlElement)cases[2]).GetAttribute("LoadSol"));
     }
 
     [Fact]
@@ -143,9 +150,19 @@ public class EditorTests
         ScenarioNodeSelection below = TestHost.Add(graph, new ScenarioNodeSelection(0, 200, 0, graph), node);
         TestHost.Edit(new FormScenarioEditOverride(node), "SELL", d => TestHost.Activate(d, "URG", r => r["Price"] = 101.5));
 
-        Assert.Equal("101.5", CaseXml(node).SelectSingleNode("Cases/Case/Changes/Table[@Name='SELL']/Row[@Tag='URG']/@Price").Value);
+        XmlNode urg = CaseXml(node).SelectSingleNode("Cases/Case/Changes/Table[@Name='SELL']/Row[@Tag='URG']");
+        Assert.Equal("101.5", urg.Attributes["Price"].Value);
+        // Values equal to the base are no change.
+        Assert.Null(urg.Attributes["Min"]);
         Assert.Equal(101.5, below.GetData("SELL").Select("Tag='URG' AND Period='*'")[0]["Price"]);
         Assert.Equal(1, node.GetNumberOfCases());
+
+        // A second parent that does not hold the table is passed over.
+        graph.AddScenarioArc(TestHost.Add(graph, new ScenarioNodeSelection(200, 100, 0, graph), null), below);
+        below.IsChanged = true;
+        DataTable sell = null;
+        TestHost.WithDialogs(() => sell = below.GetData("SELL"));
+        Assert.Equal(101.5, sell.Select("Tag='URG' AND Period='*'")[0]["Price"]);
     }
 
     [Fact]
@@ -161,6 +178,8 @@ public class EditorTests
         ((ComboBox)TestHost.Get(form, "comboBoxBound")).SelectedItem = "Fix";
         TestHost.Click(form, "Apply Values");
         display.Select("Tag='RFMSEV' AND Period='*'")[0]["Bound"] = "Min";
+        // A row activated without a bound takes Min.
+        TestHost.Activate(display, "FCCCNV", null, "1");
         TestHost.Click(form, "OK");
 
         Assert.Equal("Fix", node.Bound);
@@ -169,6 +188,7 @@ public class EditorTests
         Assert.Equal("80", table.SelectSingleNode("Row[@Tag='FCCCNV']/@Max").Value);
         Assert.Equal("90", table.SelectSingleNode("Row[@Tag='RFMSEV']/@Min").Value);
         Assert.Null(table.SelectSingleNode("Row[@Tag='RFMSEV']/@Max"));
+        Assert.NotNull(table.SelectSingleNode("Row[@Tag='FCCCNV'][@Period='1']/@Min"));
     }
 
     [Fact]
@@ -195,6 +215,29 @@ public class EditorTests
         TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.Down));
         TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.Return));
         Assert.Equal("Penalties", logic.Text);
+        Assert.False(list.Visible);
+
+        // Escape ends the typed prefix; a completion keeps the text after the caret.
+        logic.Text = " > 1";
+        logic.SelectionStart = 0;
+        TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.O));
+        TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.Escape));
+        Assert.False(list.Visible);
+        TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.P));
+        Assert.Equal("Parent", list.SelectedItem.ToString());
+        logic.Text = "P > 1";
+        logic.SelectionStart = 1;
+        TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.Return));
+        Assert.Equal("Parent > 1", logic.Text);
+
+        // After a colon nothing is highlighted; Up and Return then insert nothing.
+        logic.Text = "Parent";
+        logic.SelectionStart = 6;
+        TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.OemSemicolon | Keys.Shift));
+        Assert.True(list.Visible);
+        TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.Up));
+        TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.Return));
+        Assert.Equal("Parent", logic.Text);
         Assert.False(list.Visible);
 
         logic.Text = "Penalties > (1";
@@ -224,12 +267,16 @@ public class EditorTests
         ((TextBox)TestHost.Get(form, "textBoxNotesTag")).Text = "<tag>";
         ((TextBox)TestHost.Get(form, "textBoxNotesPeriod")).Text = "<period>";
         ((TextBox)TestHost.Get(form, "textBoxNotesAlt")).Text = "<alt>";
-        ((TextBox)TestHost.Get(form, "textBoxSELTolerance")).Text = "0.01";
+        TextBox tolerance = (TextBox)TestHost.Get(form, "textBoxSELTolerance");
+        tolerance.Text = "abc";
         TextBox caseID = (TextBox)TestHost.Get(form, "txtCaseID");
         caseID.Text = "1000";
         List<string> messages = new List<string>();
         TestHost.WithDialogs(() => TestHost.Click(form, "OK"), TestHost.Answer("OK", messages));
-        Assert.Equal(new[] { "1000Invalid Case Id." }, messages);
+        Assert.False(SETSettings.Singleton.AltTagAutoCreate);
+        tolerance.Text = "0.01";
+        TestHost.WithDialogs(() => TestHost.Click(form, "OK"), TestHost.Answer("OK", messages));
+        Assert.Equal(new[] { "abc: Error(s) encountered when validating data for SET.", "1000Invalid Case Id." }, messages);
         Assert.True(form.Visible);
         caseID.Text = "5";
         TestHost.Click(form, "OK");

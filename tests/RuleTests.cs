@@ -63,6 +63,13 @@ public class RuleTests
         Assert.True(arc.WithinBounds(60, 170));
         Assert.False(arc.WithinBounds(60, 215));
         Assert.Same(arc, graph.GetNodeByPostion(60, 190));
+
+        // A parametric link is drawn from (500, 530) to (600, 330), side to side, and is hit there.
+        ScenarioNodeParametric left = TestHost.Add(graph, new ScenarioNodeParametric(400, 500, 0, graph), null);
+        ScenarioNodeParametric right = TestHost.Add(graph, new ScenarioNodeParametric(600, 300, 0, graph), null);
+        ScenarioArc link = graph.AddScenarioArc(left, right, ScenarioArcType.ParametricLink);
+        Assert.True(link.WithinBounds(525, 480));
+        Assert.False(link.WithinBounds(475, 527.5));
     }
 
     [Fact]
@@ -71,15 +78,37 @@ public class RuleTests
         ScenarioNodeParametric node;
         Assert.Equal(new[] { "75", "112.5", "150" }, Max(TestHost.ParametricCases("Percent", "0.5", "0.25", out node)));
         Assert.Equal(new[] { "160", "165", "170" }, Max(TestHost.ParametricCases("Delta", "10", "5", out node)));
+        // Moving the grid's current cell fills an activated row's empty Start and Size the same way.
+        Assert.Equal(new[] { "75", "112.5", "150" }, Max(TestHost.ParametricCases("Percent", "0.5", "0.25", out node, false)));
+        Assert.Equal(new[] { "160", "165", "170" }, Max(TestHost.ParametricCases("Delta", "10", "5", out node, false)));
+
+        // A linked percent node steps the cat cracker's Max (45) in the same cases.
+        ScenarioGraph graph = (ScenarioGraph)TestHost.Get(node, "Graph");
+        ScenarioNodeParametric linked = TestHost.Add(graph, new ScenarioNodeParametric(200, 100, 0, graph), null);
+        graph.AddScenarioArc(node, linked, ScenarioArcType.ParametricLink);
+        TestHost.SetUpParametric(linked, "CAPS", "CFCC", "Percent", "0.5", "0.25");
+        XmlNodeList cases = TestHost.Xml(graph.ConvertScenariosToCaseXML()).SelectNodes("Cases/Case[@NodeType='ParametricNode']");
+        Assert.Equal(new[] { "22.5", "33.75", "45" }, Max(cases, "CAPS", "CFCC"));
+
+        // On a selection link, a percent node steps the selected crude's Max (60).
+        ScenarioCaseNode caseNode;
+        graph = TestHost.NewGraph(out caseNode);
+        ScenarioNodeSelection selection = TestHost.Add(graph, new ScenarioNodeSelection(0, 100, 0, graph), caseNode);
+        TestHost.Edit(new FormScenarioEditSelection(selection), "BUY", d => TestHost.Activate(d, "ANS"));
+        ScenarioNodeParametric selected = TestHost.Add(graph, new ScenarioNodeParametric(0, 200, 0, graph), null);
+        graph.AddScenarioArc(selection, selected, ScenarioArcType.SelectionLink);
+        TestHost.SetUpParametric(selected, "BUY", "ANS", "Percent", "0.5", "0.25");
+        cases = TestHost.Xml(graph.ConvertScenariosToCaseXML()).SelectNodes("Cases/Case[@NodeType='ParametricNode']");
+        Assert.Equal(new[] { "30", "45", "60" }, Max(cases, "BUY", "ANS"));
     }
 
     /// <summary>
-    /// The Max of the crude unit's capacity (150 in the model) in each case.
+    /// The Max of the row in each case, by default of the crude unit's capacity (150 in the model).
     /// </summary>
-    public static string[] Max(XmlNodeList cases)
+    public static string[] Max(XmlNodeList cases, string table = "CAPS", string tag = "CCD1")
     {
         string[] max = new string[cases.Count];
-        for (int i = 0; i < max.Length; i++) max[i] = cases[i].SelectSingleNode("Changes/Table[@Name='CAPS']/Row[@Tag='CCD1']/@Max").Value;
+        for (int i = 0; i < max.Length; i++) max[i] = cases[i].SelectSingleNode("Changes/Table[@Name='" + table + "']/Row[@Tag='" + tag + "']/@Max").Value;
         return max;
     }
 
@@ -298,13 +327,19 @@ public class RuleTests
 
         FormScenarioEditSelection form = new FormScenarioEditSelection(node);
         form.Show();
+        List<string> returned = new List<string>();
         TestHost.WithDialogs(() => TestHost.Click(form, "Sort..."), f =>
         {
             ((ListBox)TestHost.Get(f, "listBoxColumns")).SelectedItem = "Min";
             TestHost.Click(f, ">");
+            ((ListBox)TestHost.Get(f, "listBoxColumns")).SelectedItem = "Base Min";
+            TestHost.Click(f, ">");
             TestHost.Click(f, "OK");
+            foreach (string column in ((FormSort)f).SortedColumns) returned.Add(column);
         });
-        Assert.Equal("Tag, Min", ((DataTable)TestHost.Get(form, "displayData")).DefaultView.Sort);
+        // The dialog hands back column names, not the headers that it shows.
+        Assert.Equal(new[] { "Tag", "Min", "Original__Min" }, returned);
+        Assert.Equal("Tag, Min, Original__Min", ((DataTable)TestHost.Get(form, "displayData")).DefaultView.Sort);
         TestHost.Click(form, "Cancel");
         Assert.Equal(new ArrayList { "Tag" }, node.SortOrder);
         Assert.Equal(new ArrayList { "Tag" }, saved);

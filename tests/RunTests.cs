@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Xml;
 using Belnelia.SupplyChain.PIMS.PimsSET;
@@ -51,6 +52,14 @@ public class RunTests
         Assert.Equal(3, xml.SelectNodes("Cases/Case").Count);
         Assert.Equal("2", xml.SelectSingleNode("Cases/Case[@NodeType='CaseNode']/@ModelParent").Value);
         Assert.NotNull(xml.SelectSingleNode("Cases/Case[@Parent='1']/Changes/Table[@Name='BUY']/Row[@Tag='BRT']"));
+
+        // A file that does not load is reported and nothing is sent.
+        tool = TestHost.NewTool();
+        List<string> messages = new List<string>();
+        TestHost.WithDialogs(() => ((IScenario)tool).Execute(file + ".missing"), TestHost.Answer("OK", messages));
+        Assert.Single(messages);
+        Assert.Empty(TestHost.Sent);
+        Assert.False(((IScenario)tool).RunPims());
     }
 
     [Fact]

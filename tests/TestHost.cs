@@ -339,22 +339,41 @@ static class TestHost
 
     /// <summary>
     /// The cases of a parametric node below the base case that steps the crude unit's Max three
-    /// times, as its editor sets it up.
+    /// times, as its editor sets it up with Apply Values, or else by moving the grid's current cell.
     /// </summary>
-    public static XmlNodeList ParametricCases(string type, string start, string size, out ScenarioNodeParametric node)
+    public static XmlNodeList ParametricCases(string type, string start, string size, out ScenarioNodeParametric node, bool applyValues = true)
     {
         ScenarioCaseNode caseNode;
         ScenarioGraph graph = NewGraph(out caseNode);
         node = Add(graph, new ScenarioNodeParametric(0, 100, 0, graph), caseNode);
+        SetUpParametric(node, "CAPS", "CCD1", type, start, size, applyValues);
+        return Xml(graph.ConvertScenariosToCaseXML()).SelectNodes("Cases/Case[@NodeType='ParametricNode']");
+    }
+
+    /// <summary>
+    /// Steps the Max of the table's row three times in the node's editor, and presses OK.
+    /// </summary>
+    public static void SetUpParametric(ScenarioNodeParametric node, string table, string tag, string type, string start, string size, bool applyValues = true)
+    {
         FormScenarioEditParametric form = new FormScenarioEditParametric(node);
-        Activate(Open(form, "CAPS"), "CCD1");
+        DataTable display = Open(form, table);
+        DataRow activated = Activate(display, tag);
         ((ComboBox)Get(form, "comboBoxParameter")).SelectedItem = "Max";
         ((ComboBox)Get(form, "comboBoxType")).SelectedItem = type;
         ((TextBox)Get(form, "textBoxStart")).Text = start;
         ((TextBox)Get(form, "textBoxStepSize")).Text = size;
         ((TextBox)Get(form, "textBoxSteps")).Text = "3";
-        Click(form, "Apply Values");
+        if (applyValues)
+        {
+            Click(form, "Apply Values");
+        }
+        else
+        {
+            DataGridView grid = (DataGridView)Get(form, "dataGrid1");
+            int row = 0;
+            while (display.DefaultView[row].Row != activated) row++;
+            grid.CurrentCell = grid.Rows[row].Cells["Tag"];
+        }
         WithDialogs(() => Click(form, "OK"));
-        return Xml(graph.ConvertScenariosToCaseXML()).SelectNodes("Cases/Case[@NodeType='ParametricNode']");
     }
 }

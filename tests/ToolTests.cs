@@ -22,6 +22,8 @@ public class ToolTests
             title = f.Text;
             menus = ((MenuStrip)TestHost.Get(f, "mainMenu1")).Items.Count;
             buttons = ((ToolBar)TestHost.Get(f, "toolBar1")).Buttons.Count;
+            // The status bar is filled when the graph paints.
+            f.Refresh();
             status = ((StatusBar)TestHost.Get(f, "statusBar1")).Panels[1].Text;
             f.Close();
         });
