@@ -586,6 +586,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
         {
             textBoxTooltip.Hide();
             listBoxAutoComplete.Hide();
+            typed = "";
         }
 
         private void listBoxAutoComplete_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
@@ -600,6 +601,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                 wordMatched = true;
                 selectItem();
                 listBoxAutoComplete.Hide();
+                typed = "";
                 richTextBoxLogic.Focus();
                 wordMatched = false;
             }

@@ -230,6 +230,19 @@ public class EditorTests
         TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.Return));
         Assert.Equal("Parent > 1", logic.Text);
 
+        // A double-click on an item or a click in the text ends the prefix too.
+        TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.P));
+        logic.Text = "P";
+        logic.SelectionStart = 1;
+        TestHost.Call(form, "listBoxAutoComplete_DoubleClick", list, System.EventArgs.Empty);
+        Assert.Equal("Parent", logic.Text);
+        TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.P));
+        Assert.Equal("Parent", list.SelectedItem.ToString());
+        TestHost.Call(form, "richTextBoxLogic_MouseDown", logic, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+        TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.P));
+        Assert.Equal("Parent", list.SelectedItem.ToString());
+        TestHost.Call(form, "richTextBoxLogic_KeyDown", logic, new KeyEventArgs(Keys.Escape));
+
         // After a colon nothing is highlighted; Up and Return then insert nothing.
         logic.Text = "Parent";
         logic.SelectionStart = 6;
