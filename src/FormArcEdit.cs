@@ -653,9 +653,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                 {
                     if (continueUntilFind)
                     {
-                        nameSpaceNode = (TreeNode)treeNodes[i];
+                        nameSpaceNode = treeNodes[i];
                     }                   
-                    nameSpaceNode = (TreeNode)treeNodes[i];
+                    nameSpaceNode = treeNodes[i];
                     searchTree(treeNodes[i].Nodes, path, continueUntilFind);
                 }
                 else
@@ -682,7 +682,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             {
                 if (treeNodes[i].FullPath == path)
                 {
-                    findNodeResult = (TreeNode)treeNodes[i];
+                    findNodeResult = treeNodes[i];
                     return;
                 }
                 else if (treeNodes[i].Nodes.Count > 0)
@@ -721,7 +721,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                         for (int j = 0; j < findNodeResult.Nodes.Count; j++)
                         {
                             MemberItem mi = new MemberItem();
-                            mi.DisplayText = (string)findNodeResult.Nodes[j].Text;
+                            mi.DisplayText = findNodeResult.Nodes[j].Text;
                             mi.Tag = findNodeResult.Nodes[j].Tag;
                             
                             newItemArray[j] = mi;
@@ -742,7 +742,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                                     imageIndex = 1;
                                 }
                             }
-                           listBoxAutoComplete.Items.Add(new GListBoxItem(((MemberItem)(newItemArray[k])).DisplayText,imageIndex));
+                           listBoxAutoComplete.Items.Add(new GListBoxItem(newItemArray[k].DisplayText,imageIndex));
                         }
                     }
                 }

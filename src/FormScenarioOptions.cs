@@ -632,11 +632,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 					// such as "AB" previews from 'B'.
 					lastChar = this.textBoxAltTagCharacter.Text.ToCharArray(this.textBoxAltTagCharacter.Text.Length-1,1)[0];
 					// The preview steps the character code up by one, two and three; for 'A' it
-					// shows "B, C, D". The ushort cast wraps values near the top of the UTF-16
-					// range around to the bottom.
-					char next1 = (char)((ushort)(lastChar + 1));
-					char next2 = (char)((ushort)(lastChar + 2));
-					char next3 = (char)((ushort)(lastChar + 3));
+					// shows "B, C, D". The char cast wraps values past the top of the UTF-16 range
+					// around to the bottom.
+					char next1 = (char)(lastChar + 1);
+					char next2 = (char)(lastChar + 2);
+					char next3 = (char)(lastChar + 3);
 					nextChars = string.Format("{0} {1}, {2}, {3}",nextChars,next1,next2,next3);
 				}
 			}

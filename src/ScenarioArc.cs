@@ -237,11 +237,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 		{
 			if (IsSelected)
 			{	
-				ArcPen.Width = (float)Utilities.WidthSelected;
+				ArcPen.Width = Utilities.WidthSelected;
 			}
 			else
 			{
-				ArcPen.Width = (float)Utilities.WidthUnselected;
+				ArcPen.Width = Utilities.WidthUnselected;
 			}
 			// Width is set just before drawing, so the shared pen always reflects the current
 			// selection state.

@@ -271,7 +271,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			ParentXmlElement.AppendChild(XmlCaseElement);									// append the node to the doc
 			foreach (ScenarioArc arc in GetArcsOut)
 			{
-				ScenarioNode node = (ScenarioNode)arc.EndNode;
+				ScenarioNode node = arc.EndNode;
 				// Every child gets this node's NodeID as its parent and the generated CaseID as
 				// its ParentID. Children are written as siblings under the same parent element,
 				// not nested inside this case element.

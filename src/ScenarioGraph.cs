@@ -217,7 +217,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             NewNode.CaseDescription = CaseDescription;
             NewNode.GetDataHandler = GetData;
             GetDataCall = GetData;
-            return AddScenarioNode((ScenarioNode)NewNode);
+            return AddScenarioNode(NewNode);
         }
         
         /// <summary>
@@ -980,8 +980,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             g.FillRectangle(ScrollBarCapBrush, Location.X + 1, Location.Y + 1, Utilities.ScrollBarWidth - 2, Utilities.ScrollBarWidth - 2);
             // The arrow lines use integer division, so with ScrollBarWidth 16 the points fall at
             // 10, 4, 5, 8 and 12 pixels into the cap.
-            g.DrawLine(ScrollBarArrowPen, (int)(Location.X + 2 * Utilities.ScrollBarWidth / 3), (int)(Location.Y + Utilities.ScrollBarWidth / 4), (int)(Location.X + Utilities.ScrollBarWidth / 3), (int)(Location.Y + Utilities.ScrollBarWidth / 2));
-            g.DrawLine(ScrollBarArrowPen, (int)(Location.X + Utilities.ScrollBarWidth / 3), (int)(Location.Y + Utilities.ScrollBarWidth / 2), (int)(Location.X + 2 * Utilities.ScrollBarWidth / 3), (int)(Location.Y + 3 * Utilities.ScrollBarWidth / 4));
+            g.DrawLine(ScrollBarArrowPen, Location.X + 2 * Utilities.ScrollBarWidth / 3, Location.Y + Utilities.ScrollBarWidth / 4, Location.X + Utilities.ScrollBarWidth / 3, Location.Y + Utilities.ScrollBarWidth / 2);
+            g.DrawLine(ScrollBarArrowPen, Location.X + Utilities.ScrollBarWidth / 3, Location.Y + Utilities.ScrollBarWidth / 2, Location.X + 2 * Utilities.ScrollBarWidth / 3, Location.Y + 3 * Utilities.ScrollBarWidth / 4);
         }
         
         /// <summary>
@@ -994,8 +994,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             g.FillRectangle(ScrollBarLightBorderBrush, Location.X, Location.Y, Utilities.ScrollBarWidth, Utilities.ScrollBarWidth);
             g.FillRectangle(ScrollBarDarkBorderBrush, Location.X + 1, Location.Y + 1, Utilities.ScrollBarWidth - 1, Utilities.ScrollBarWidth - 1);
             g.FillRectangle(ScrollBarCapBrush, Location.X + 1, Location.Y + 1, Utilities.ScrollBarWidth - 2, Utilities.ScrollBarWidth - 2);
-            g.DrawLine(ScrollBarArrowPen, (int)(Location.X + Utilities.ScrollBarWidth / 3), (int)(Location.Y + Utilities.ScrollBarWidth / 4), (int)(Location.X + 2 * Utilities.ScrollBarWidth / 3), (int)(Location.Y + Utilities.ScrollBarWidth / 2));
-            g.DrawLine(ScrollBarArrowPen, (int)(Location.X + 2 * Utilities.ScrollBarWidth / 3), (int)(Location.Y + Utilities.ScrollBarWidth / 2), (int)(Location.X + Utilities.ScrollBarWidth / 3), (int)(Location.Y + 3 * Utilities.ScrollBarWidth / 4));
+            g.DrawLine(ScrollBarArrowPen, Location.X + Utilities.ScrollBarWidth / 3, Location.Y + Utilities.ScrollBarWidth / 4, Location.X + 2 * Utilities.ScrollBarWidth / 3, Location.Y + Utilities.ScrollBarWidth / 2);
+            g.DrawLine(ScrollBarArrowPen, Location.X + 2 * Utilities.ScrollBarWidth / 3, Location.Y + Utilities.ScrollBarWidth / 2, Location.X + Utilities.ScrollBarWidth / 3, Location.Y + 3 * Utilities.ScrollBarWidth / 4);
         }
         
         /// <summary>
@@ -1023,8 +1023,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             g.FillRectangle(ScrollBarLightBorderBrush, Location.X, Location.Y, Utilities.ScrollBarWidth, Utilities.ScrollBarWidth);
             g.FillRectangle(ScrollBarDarkBorderBrush, Location.X + 1, Location.Y + 1, Utilities.ScrollBarWidth - 1, Utilities.ScrollBarWidth - 1);
             g.FillRectangle(ScrollBarCapBrush, Location.X + 1, Location.Y + 1, Utilities.ScrollBarWidth - 2, Utilities.ScrollBarWidth - 2);
-            g.DrawLine(ScrollBarArrowPen, (int)(Location.X + Utilities.ScrollBarWidth / 4), (int)(Location.Y + 2 * Utilities.ScrollBarWidth / 3), (int)(Location.X + Utilities.ScrollBarWidth / 2), (int)(Location.Y + Utilities.ScrollBarWidth / 3));
-            g.DrawLine(ScrollBarArrowPen, (int)(Location.X + Utilities.ScrollBarWidth / 2), (int)(Location.Y + Utilities.ScrollBarWidth / 3), (int)(Location.X + 3 * Utilities.ScrollBarWidth / 4), (int)(Location.Y + 2 * Utilities.ScrollBarWidth / 3));
+            g.DrawLine(ScrollBarArrowPen, Location.X + Utilities.ScrollBarWidth / 4, Location.Y + 2 * Utilities.ScrollBarWidth / 3, Location.X + Utilities.ScrollBarWidth / 2, Location.Y + Utilities.ScrollBarWidth / 3);
+            g.DrawLine(ScrollBarArrowPen, Location.X + Utilities.ScrollBarWidth / 2, Location.Y + Utilities.ScrollBarWidth / 3, Location.X + 3 * Utilities.ScrollBarWidth / 4, Location.Y + 2 * Utilities.ScrollBarWidth / 3);
         }
         
         /// <summary>
@@ -1037,8 +1037,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             g.FillRectangle(ScrollBarLightBorderBrush, Location.X, Location.Y, Utilities.ScrollBarWidth, Utilities.ScrollBarWidth);
             g.FillRectangle(ScrollBarDarkBorderBrush, Location.X + 1, Location.Y + 1, Utilities.ScrollBarWidth - 1, Utilities.ScrollBarWidth - 1);
             g.FillRectangle(ScrollBarCapBrush, Location.X + 1, Location.Y + 1, Utilities.ScrollBarWidth - 2, Utilities.ScrollBarWidth - 2);
-            g.DrawLine(ScrollBarArrowPen, (int)(Location.X + Utilities.ScrollBarWidth / 4), (int)(Location.Y + Utilities.ScrollBarWidth / 3), (int)(Location.X + Utilities.ScrollBarWidth / 2), (int)(Location.Y + 2 * Utilities.ScrollBarWidth / 3));
-            g.DrawLine(ScrollBarArrowPen, (int)(Location.X + Utilities.ScrollBarWidth / 2), (int)(Location.Y + 2 * Utilities.ScrollBarWidth / 3), (int)(Location.X + 3 * Utilities.ScrollBarWidth / 4), (int)(Location.Y + Utilities.ScrollBarWidth / 3));
+            g.DrawLine(ScrollBarArrowPen, Location.X + Utilities.ScrollBarWidth / 4, Location.Y + Utilities.ScrollBarWidth / 3, Location.X + Utilities.ScrollBarWidth / 2, Location.Y + 2 * Utilities.ScrollBarWidth / 3);
+            g.DrawLine(ScrollBarArrowPen, Location.X + Utilities.ScrollBarWidth / 2, Location.Y + 2 * Utilities.ScrollBarWidth / 3, Location.X + 3 * Utilities.ScrollBarWidth / 4, Location.Y + Utilities.ScrollBarWidth / 3);
         }
         
         /// <summary>
