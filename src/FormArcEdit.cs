@@ -84,7 +84,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
         /// Must equal treeViewItems.PathSeparator (":"), because paths built with it are compared
         /// against TreeNode.FullPath.
         /// </summary>
-        private const string MagicColon = ":";
+        private const string PathSeparator = ":";
 
         ScenarioArc m_Arc = null;
 
@@ -460,8 +460,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                         if (textBoxTooltip.Width > 300)
                         {
                             textBoxTooltip.Width = 300;
-                            int ct = 0;
-                            ct = textBoxTooltip.Text.Length / 50;
+                            int ct = textBoxTooltip.Text.Length / 50;
                             textBoxTooltip.Height = ct * 15;
                         }
                         textBoxTooltip.Show();
@@ -575,7 +574,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
         /// </summary>
         private bool isKeyword(string ch)
         {
-            string str = "PIMS" + MagicColon + "CONB";
+            string str = "PIMS" + PathSeparator + "CONB";
             if (str.Contains(ch.ToUpper()))
                 return true;
             else
@@ -628,14 +627,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                 return;
             }
             string currentNameSpace ="";
-            int indexOf =0;
-            indexOf = path.IndexOf(MagicColon);                          
+            int indexOf = path.IndexOf(PathSeparator);                          
             if (indexOf != -1)
             {
                 currentNameSpace = path.Substring(0, indexOf);
                 if (currentPath != "")
                 {
-                    currentPath = currentPath + ":" + currentNameSpace;
+                    currentPath = currentPath + PathSeparator + currentNameSpace;
                 }
                 else
                 {
@@ -645,7 +643,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             }
             else
             {
-                currentPath = (currentPath != "" ? currentPath + ":" : "") + path;
+                currentPath = (currentPath != "" ? currentPath + PathSeparator : "") + path;
             }
             for(int i =0; i < treeNodes.Count; i++)
             {
@@ -705,7 +703,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                 if (findNodeResult == null)
                 {                   
                     // Words without a scope prefix are retried under the current-scenario subtree.
-                    string path2 = "Current" + MagicColon + word;
+                    string path2 = "Current" + PathSeparator + word;
                     findNode(path2, treeViewItems.Nodes);                    
                 }
                 if (findNodeResult != null)
@@ -1062,7 +1060,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			{
 				recordDataNode = tagNode.Nodes.Add(Utilities.SelKeywordActivity);
 				AddPeriodNodes(recordDataNode);  
-				recordDataNode = recordDataNode = tagNode.Nodes.Add(Utilities.SelKeywordDJ);
+				recordDataNode = tagNode.Nodes.Add(Utilities.SelKeywordDJ);
 				AddPeriodNodes(recordDataNode);  
 				recordDataNode = tagNode.Nodes.Add(Utilities.SelKeywordSlack);
 				AddPeriodNodes(recordDataNode);  

@@ -1315,7 +1315,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 		{
 			bool handled = false;
 			// The low 16 bits of WParam hold the virtual key code.
-			Keys key = (Keys) ((int) msg.WParam & 65535);
+			Keys key = (Keys) (int) msg.WParam & Keys.KeyCode;
 
 			// We only want WM_KEYDOWN messages
 			int WM_KEYDOWN = 0x100;

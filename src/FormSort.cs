@@ -344,8 +344,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 		private void buttonHelp_Click(object sender, System.EventArgs e)
 		{
 
-			string strTopic = "PIMS_SET_Overview";
-			strTopic = "PIMS_SET_SORT";
+			string strTopic = "PIMS_SET_SORT";
             
 			// The topic is a page path inside the help file, here "html/PIMS_SET_SORT.htm".
 			Help.ShowHelp(this, Utilities.HelpFile, HelpNavigator.Topic, "html/" + strTopic + ".htm");

@@ -1154,8 +1154,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
 			get
 			{
 				string helpFileName = @"\PIMSWIN.chm";
-				string retHP = Path.GetDirectoryName(Application.ExecutablePath) + helpFileName;
-				return retHP;
+				return Path.GetDirectoryName(Application.ExecutablePath) + helpFileName;
 			}
 		}
 		public static bool IsValidAltTagChar(string AltTagChar)
