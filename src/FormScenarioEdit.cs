@@ -720,7 +720,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
                 dataGrid1.CommitEdit(DataGridViewDataErrorContexts.Commit);
                 // e.RowIndex is a position in the sorted and filtered view, so the row is taken
                 // from DefaultView and not from the table's Rows.
-                DataRowView row = (DataRowView)displayData.DefaultView[e.RowIndex];
+                DataRowView row = displayData.DefaultView[e.RowIndex];
                 PerformActivationAction(row.Row, e.RowIndex, (bool)row.Row["Activate"]);
             }
         }
@@ -1513,7 +1513,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsSET
             // activated or deactivated.
             for (int i = 0; i < displayData.DefaultView.Count; i++)
             {
-                DataRowView row = (DataRowView)displayData.DefaultView[i];
+                DataRowView row = displayData.DefaultView[i];
                 row.Row["Activate"] = checkBoxActivateAll.Checked;
                 PerformActivationAction(row.Row, i, checkBoxActivateAll.Checked);
             }
